@@ -21,6 +21,45 @@ namespace FreeRarFileOpener
     /// </summary>
     public delegate void FinishEventHandler(object sender, System.EventArgs e);
     #endregion
+
+    #region event args
+    /// <summary>
+    /// Carries the exception that ArchiveCreater caught.
+    /// </summary>
+    public class ExceptionEventArgs : System.EventArgs
+    {
+        public ExceptionEventArgs(System.Exception exception)
+        {
+            Exception = exception;
+        }
+
+        public System.Exception Exception { get; private set; }
+    }
+
+    public class MissingVolumeEventArgs : System.EventArgs
+    {
+    }
+
+    public class PasswordRequiredEventArgs : System.EventArgs
+    {
+    }
+
+    public class NewFileEventArgs : System.EventArgs
+    {
+    }
+
+    public class NewVolumeEventArgs : System.EventArgs
+    {
+    }
+
+    public class ExtractionProgressEventArgs : System.EventArgs
+    {
+    }
+
+    public class DataAvailableEventArgs : System.EventArgs
+    {
+    }
+    #endregion
     
     #endregion
 }
