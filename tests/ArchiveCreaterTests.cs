@@ -28,10 +28,8 @@ namespace FreeRarFileOpener.Tests
             System.Diagnostics.ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo(file, arguments);
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
-            info.RedirectStandardInput = true;
             using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(info))
             {
-                process.StandardInput.Close();
                 string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 Assert.Equal(exitCode, process.ExitCode);

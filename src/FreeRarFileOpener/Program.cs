@@ -1,7 +1,7 @@
 namespace FreeRarFileOpener
 {
     /// <summary>
-    /// The start: FreeRarFileOpener &lt;target file&gt; &lt;source folder&gt; [ZIP|7Z|TAR.GZ|SFX] [password]
+    /// The start, which packs a folder from the command line.
     /// </summary>
     internal static class Program
     {

@@ -23,9 +23,6 @@ namespace SevenZip
 
         public byte PercentDone { get; private set; }
 
-        /// <summary>
-        /// Set by a handler to end the compression.
-        /// </summary>
         public bool Cancel { get; set; }
     }
 
