@@ -1,0 +1,38 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Etier.IconHelper
+{
+	/// <summary>
+	///     Shell32.dll interface class
+	/// </summary>
+	public class Shell32
+	{
+		public const uint SHGFI_ICON = 0x000000100;
+		public const uint SHGFI_LINKOVERLAY = 0x000008000;
+		public const uint SHGFI_LARGEICON = 0x000000000;
+		public const uint SHGFI_SMALLICON = 0x000000001;
+		public const uint SHGFI_OPENICON = 0x000000002;
+		public const uint SHGFI_USEFILEATTRIBUTES = 0x000000010;
+		public const uint FILE_ATTRIBUTE_DIRECTORY = 0x00000010;
+		public const uint FILE_ATTRIBUTE_NORMAL = 0x00000080;
+
+		[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
+		public struct SHFILEINFO
+		{
+			public IntPtr hIcon;
+			public int iIcon;
+			public uint dwAttributes;
+			[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+			public string szDisplayName;
+			[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 80)]
+			public string szTypeName;
+		}
+
+		/// <summary>
+		/// With SHGFI_ICON, fills hIcon with a handle that User32.DestroyIcon must free.
+		/// </summary>
+		[DllImport("Shell32.dll")]
+		public static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, uint cbFileInfo, uint uFlags);
+	}
+}
