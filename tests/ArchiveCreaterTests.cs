@@ -101,12 +101,14 @@ namespace FreeRarFileOpener.Tests
         [Fact]
         public void FailuresGoToExceptionOccured()
         {
+            TextWriter before = System.Console.Error;
             StringWriter error = new StringWriter();
             System.Console.SetError(error);
             Assert.Equal(1, Program.Main(new[] { folder + "/out.zip", folder + "/missing" }));
             Assert.Contains("No such file", error.ToString());
             Assert.Equal(1, Program.Main(new[] { folder + "/out.zip" }));
             Assert.Contains("Usage", error.ToString());
+            System.Console.SetError(before);
 
             ArchiveCreater creater = new ArchiveCreater(folder + "/out.zip", folder + "/source", "ZIP");
             System.Exception stopped = null;
