@@ -47,7 +47,7 @@ namespace FreeRarFileOpener.Tests
         [Theory]
         [InlineData("ZIP", "7z", "l -tzip")]
         [InlineData("7Z", "7z", "l -t7z")]
-        [InlineData("TAR.GZ", "tar", "tjf")]
+        [InlineData("TAR.GZ", "tar", "tzf")]
         [InlineData("7z", "7z", "l -tzip")]
         public void EachFormatGivesItsArchive(string format, string lister, string arguments)
         {
@@ -106,6 +106,7 @@ namespace FreeRarFileOpener.Tests
             System.Console.SetError(error);
             Assert.Equal(1, Program.Main(new[] { folder + "/out.zip", folder + "/missing" }));
             Assert.Contains("No such file", error.ToString());
+            File.Open(folder + "/out.zip", FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
             Assert.Equal(1, Program.Main(new[] { folder + "/out.zip" }));
             Assert.Contains("Usage", error.ToString());
             System.Console.SetError(before);

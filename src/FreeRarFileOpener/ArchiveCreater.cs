@@ -56,6 +56,7 @@ namespace FreeRarFileOpener
 
         private void compressFolder()
         {
+            System.IO.Stream stream = null;
             try
             {
                 SevenZip.OutArchiveFormat archiveFormat = SevenZip.OutArchiveFormat.Zip;
@@ -69,7 +70,7 @@ namespace FreeRarFileOpener
 
                 // For SFX, a temporary "<target>.7z" is written first, turned into targetFile
                 // below, then deleted.
-                System.IO.Stream stream = System.IO.File.Create(this.targetFile + (this.outFormat == "SFX" ? ".7z" : ""));
+                stream = System.IO.File.Create(this.targetFile + (this.outFormat == "SFX" ? ".7z" : ""));
 
                 SevenZip.SevenZipCompressor compressor = new SevenZip.SevenZipCompressor();
 
@@ -78,7 +79,7 @@ namespace FreeRarFileOpener
                 compressor.CompressionLevel = SevenZip.CompressionLevel.Normal;
                 compressor.CompressionMode = SevenZip.CompressionMode.Create;
                 if (this.outFormat == "TAR.GZ")
-                    compressor.CompressionMethod = SevenZip.CompressionMethod.BZip2;
+                    compressor.CompressionMethod = SevenZip.CompressionMethod.Deflate;
                 compressor.ScanOnlyWritable = true;
                 compressor.IncludeEmptyDirectories = true;
                 // Progress callbacks run synchronously, so e.Cancel is seen while the worker is
@@ -117,6 +118,8 @@ namespace FreeRarFileOpener
             }
             catch (System.Exception ex)
             {
+                if (stream != null)
+                    stream.Close();
                 ExceptionOccured(this, new ExceptionEventArgs(ex));
             }
         }

@@ -8,7 +8,7 @@ namespace SevenZip
 
     public enum CompressionMode { Create }
 
-    public enum CompressionMethod { Default, BZip2 }
+    public enum CompressionMethod { Default, Deflate }
 
     public enum EventSynchronizationStrategy { AlwaysSynchronous }
 
@@ -45,7 +45,7 @@ namespace SevenZip
         public CompressionMode CompressionMode { get; set; }
 
         /// <summary>
-        /// Tar has no method of its own: BZip2 compresses the whole tar.
+        /// Tar has no method of its own: Deflate gzips the whole tar.
         /// </summary>
         public CompressionMethod CompressionMethod { get; set; }
 
@@ -75,11 +75,11 @@ namespace SevenZip
                 // "/./" makes 7z store the names below the folder.
                 if (!run("a \"" + archive + "\" \"" + directory + "/./*\"" + (recursion ? " -r" : "") + (password == null ? "" : " \"-p" + password + "\"")))
                     return;
-                if (ArchiveFormat == OutArchiveFormat.Tar && CompressionMethod == CompressionMethod.BZip2)
+                if (ArchiveFormat == OutArchiveFormat.Tar && CompressionMethod == CompressionMethod.Deflate)
                 {
-                    if (!run("a -tbzip2 \"" + archive + ".bz2\" \"" + archive + "\""))
+                    if (!run("a -tgzip \"" + archive + ".gz\" \"" + archive + "\""))
                         return;
-                    archive += ".bz2";
+                    archive += ".gz";
                 }
                 using (System.IO.Stream input = System.IO.File.OpenRead(archive))
                     input.CopyTo(archiveStream);
