@@ -108,7 +108,6 @@ namespace Etier.IconHelper
                flags);
 			
 			// Now clone the icon, so that it can be successfully stored in an ImageList
-         Icon.FromHandle(shfi.hIcon);		// Get the folder icon
          Icon icon = (Icon) Icon.FromHandle(shfi.hIcon).Clone();
          User32.DestroyIcon(shfi.hIcon);		// Cleanup
 			return icon;
